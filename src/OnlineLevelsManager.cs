@@ -18,7 +18,7 @@ class TempLevel
 public class OnlineLevelsManager : MonoBehaviour {
 	public List<Level> levels = new List<Level> ();
 
-	Level currentLevel;
+	public Level currentLevel;
 
 	string savePath;
 	
