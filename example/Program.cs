@@ -18,22 +18,27 @@ public static class Program {
         Engine.RunSeconds(1);
         Show();
         string line;
-        while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) continue;
-            string argument = string.Join(" ", words.Skip(1));
-            if (words[0] == "show") Show();
-            else if (words[0] == "wait" && float.TryParse(argument, out float seconds)) Engine.RunSeconds(seconds);
-            else if (!Input(words[0], argument)) Console.WriteLine("unknown command: " + line);
-            else Engine.RunSeconds(3);
-        }
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            if (!Command(line)) Console.WriteLine("unknown command: " + line);
+    }
+
+    /// Runs one typed command; an input command is followed by three seconds of frames.
+    public static bool Command(string line) {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        string argument = string.Join(" ", words.Skip(1));
+        if (words[0] == "show") Show();
+        else if (words[0] == "wait" && float.TryParse(argument, out float seconds)) Engine.RunSeconds(seconds);
+        else if (!Input(words[0], argument)) return false;
+        else Engine.RunSeconds(3);
+        return true;
     }
 
     static bool Input(string command, string argument) {
         var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
         if (command == "click") return Click(Tappable().FirstOrDefault(g => g.name == argument)
             ?? Tappable().FirstOrDefault(g => g.GetComponentInChildren<TextMesh>()?.text == argument));
-        if (command == "tile") return Click(Tiles().FirstOrDefault(b => argument == Cell(b.transform) .x + " " + Cell(b.transform).y)?.gameObject);
+        if (command == "tile") return Click(Tiles().FirstOrDefault(b => argument == Cell(b.transform).x + " " + Cell(b.transform).y)?.gameObject);
         if (command == "swipe" && directions.TryGetValue(argument, out Vector2 direction))
             Engine.Drag(center, center + direction * 200, 5);
         else if (command == "drag" && float.TryParse(argument, out float pixels))

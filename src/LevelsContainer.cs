@@ -14,10 +14,12 @@ public class LevelsContainer : MonoBehaviour {
     public Level editorLevel;
 
     /// <summary>
-    /// The built-in levels, LEVELS_PLACEHOLDER
+    /// The built-in levels: 70 tile numbers each, row 0 first (index = y * 7 + x), walled in by
+    /// blocks but for a gap in level 3. 1 and 2 teach moving and stopping on the goal, 5 two
+    /// robots, 6 a blue robot, 8 the nail and 10 the belt; 3, 4, 7 and 9 combine them.
     /// </summary>
     static readonly int[][] builtInLevels = {
-    new int[] { // 1
+        new int[] { // 1
              0,  0,  0,  0,  0,  0,  0,
              0,  1,  1, 12,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
@@ -43,13 +45,13 @@ public class LevelsContainer : MonoBehaviour {
         },
         new int[] { // 3
              0,  0,  0,  0,  0,  0,  0,
-             0, 12,  1,  1,  1,  1,  0,
+             0,  1,  1,  1,  1, 12,  1,
              0,  1,  1,  1,  1,  1,  0,
              0,  0,  1,  1,  1,  1,  0,
-             0,  1,  1,  8,  1,  1,  0,
+             0,  8,  1,  1,  1,  1,  0,
+             0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  0,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
-             0,  1,  0,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
              0,  0,  0,  0,  0,  0,  0,
         },
@@ -91,13 +93,13 @@ public class LevelsContainer : MonoBehaviour {
         },
         new int[] { // 7
              0,  0,  0,  0,  0,  0,  0,
-             0, 12,  1,  1,  1, 12,  0,
-             0,  1,  1,  1,  8,  1,  0,
-             0,  1,  1,  1,  1,  1,  0,
-             0, 15,  1,  1,  1,  1,  0,
+             0, 12,  1, 15,  1, 12,  0,
              0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
-             0,  1,  8,  1,  1,  1,  0,
+             0,  1,  1,  1,  1,  1,  0,
+             0,  8,  8,  1,  1,  1,  0,
+             0,  0,  1,  1,  1,  0,  0,
+             0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
              0,  0,  0,  0,  0,  0,  0,
         },
@@ -115,11 +117,11 @@ public class LevelsContainer : MonoBehaviour {
         },
         new int[] { // 9
              0,  0,  0,  0,  0,  0,  0,
-             0,  1,  1,  1,  1, 12,  0,
-             0, 15,  1,  1,  1,  1,  0,
+             0,  1,  1, 15,  0,  1,  0,
+             0,  1,  1,  1,  1,  1,  0,
+             0, 12,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  8,  1,  1,  0,
-             0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  4,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
@@ -133,8 +135,8 @@ public class LevelsContainer : MonoBehaviour {
              0,  1,  1,  1,  1,  1,  0,
              0, 12,  1,  1,  1,  1,  0,
              0,  1,  1,  1,  1,  1,  0,
-             0,  1,  1,  1,  0,  1,  0,
              0,  1,  1,  1,  8,  1,  0,
+             0,  1,  1,  1,  0,  1,  0,
              0,  0,  0,  0,  0,  0,  0,
         },
     };
@@ -142,7 +144,7 @@ public class LevelsContainer : MonoBehaviour {
     /// <summary>
     /// The moves of the shortest solution of each built-in level, its moves target.
     /// </summary>
-    static readonly int[] movesTargets = { 500, 500, 500, 500, 500, 500, 500, 500, 500, 500 };
+    static readonly int[] movesTargets = { 1, 2, 3, 4, 2, 2, 2, 2, 4, 2 };
 
     /// <summary>
     /// Runs before any Start, since LevelSelector.Start reads the levels and their states.
