@@ -95,9 +95,9 @@ public static class Program {
             WinScreen win = bm.winScreen;
             Console.WriteLine($"win: {win.textNumber.text}, {win.result.GetComponent<MeshFilter>().mesh.name}; actions: " +
                 string.Join(" | ", win.actions.Select(a => a.GetComponentInChildren<TextMesh>().text)));
-            if (win.thumbsUp.activeSelf)
-                Console.WriteLine($"thumbs up: {win.thumbsUp.GetComponentInChildren<TextMesh>().text}, down: {win.thumbsDown.GetComponentInChildren<TextMesh>().text}");
         }
+        if (bm.winScreen.thumbsUp.activeSelf)
+            Console.WriteLine($"thumbs up: {bm.winScreen.thumbsUp.GetComponentInChildren<TextMesh>().text}, down: {bm.winScreen.thumbsDown.GetComponentInChildren<TextMesh>().text}");
         Scientist scientist = Engine.Find<Scientist>();
         if (scientist.bubble.activeSelf) Console.WriteLine("scientist: " + scientist.bubble.GetComponentInChildren<TextMesh>().text.Replace('\n', ' '));
         if (bm.messagePanel.activeSelf) Console.WriteLine("message: " + bm.messageText.text.Replace('\n', ' '));
