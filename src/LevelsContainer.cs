@@ -155,7 +155,7 @@ public class LevelsContainer : MonoBehaviour {
         }
         if (!loadTestLevel()) {
             ls.levelstates = new int[levels.Count];
-            for (int i = 0; i < 3 && i < levels.Count; i++) {
+            for (int i = 0; i < 3; i++) {
                 ls.levelstates[i] = 1;
             }
             editorLevel = Level.getAutomatedLevel();
