@@ -8,7 +8,6 @@ namespace UnityEngine {
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
-        public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
         public void Normalize() {
             float m = magnitude;
             if (m > 1e-5f) { x /= m; y /= m; } else { x = 0; y = 0; }
@@ -16,7 +15,6 @@ namespace UnityEngine {
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
     public struct Vector3 {
@@ -26,7 +24,6 @@ namespace UnityEngine {
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
@@ -58,7 +55,6 @@ namespace UnityEngine {
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public override bool Equals(object other) => other is Vector3 v && x == v.x && y == v.y && z == v.z;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public struct Quaternion {

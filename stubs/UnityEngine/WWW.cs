@@ -14,7 +14,6 @@ namespace UnityEngine {
 
         public string text { get; private set; } = "";
         public string error { get; private set; }
-        public bool isDone => request.IsCompleted;
 
         public WWW(string url) {
             request = Send(new HttpRequestMessage(HttpMethod.Get, Resolve(url)));
