@@ -29,9 +29,9 @@ public class AdManager : MonoBehaviour {
 
     public static void showAdIntent()
     {
-        // Both limits must be passed; showing an ad resets both counters, so the next one needs
-        // another 6 plays and 101 seconds.
-        if (instance.plays > 5 && instance.secondsPassed > 100)
+        // Ads must be on and both limits passed; showing an ad resets both counters, so the next
+        // one needs another 6 plays and 101 seconds.
+        if (instance.showAds && instance.plays > 5 && instance.secondsPassed > 100)
         {
             instance.GetComponent<TappxManagerUnity>().interstitialShow();
             instance.adsShown++;

@@ -138,6 +138,11 @@ public class JobTests : GameTest {
         for (int i = 0; i < 8; i++) Do("key r");
         Do("wait 120", "swipe up");
         Assert.Equal(1, ads.interstitialsShown);
+        AdManager.instance.showAds = false;
+        Do("click Replay Level");
+        for (int i = 0; i < 8; i++) Do("key r");
+        Do("wait 120", "swipe up");
+        Assert.Equal(1, ads.interstitialsShown);
     }
 
     [Fact]
