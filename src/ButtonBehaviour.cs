@@ -30,6 +30,8 @@ public class ButtonBehaviour : MonoBehaviour {
     }
 
     void OnMouseUp() {          // ON RELEASE BUTTON
+        // Ends the press animation, whose next step would shrink the button again after release.
+        StopAllCoroutines();
         StartCoroutine(scaleTo(1));
     }
 

@@ -37,6 +37,13 @@ public class JobTests : GameTest {
         Do("drag -600");
         Assert.Equal(1, Selector.currentLS);
         Assert.Equal(20, Engine.Find("Pad 1").transform.position.x, 2);
+        GameObject right = Engine.Find("rightLS");
+        Vector3 size = right.transform.localScale;
+        Engine.Click(right);
+        Engine.RunFrame();
+        Engine.Click(right);
+        Engine.RunFrames(5);
+        Assert.True(size == right.transform.localScale);
         Do("click backls");
         Assert.Equal("mainMenu", Lcc.state);
         Assert.Equal(-20, CameraZ, 3);
