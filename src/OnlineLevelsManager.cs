@@ -131,7 +131,14 @@ public class OnlineLevelsManager : MonoBehaviour {
 
 		// Convert JSON string to byte array
 		
-		int updatingNumber = int.Parse (result);
+		// A counter that is not there yet reads "null" and counts from 0; after a failed read
+		// nothing is written and the next update may run.
+		int updatingNumber = 0;
+		if (www.error != null || result != "null" && !int.TryParse (result, out updatingNumber)) {
+			print("error in updating");
+			processing = false;
+			yield break;
+		}
 
 		updatingNumber++;
 
@@ -224,6 +231,8 @@ public class OnlineLevelsManager : MonoBehaviour {
 		yield return request;
 		
 		string received = request.text;
+		// A level with no counters yet reads "null": no votes and no plays.
+		if (received == "null") received = "0,0,0";
 
 		// Strips the keys so the result reads "down,played,up"; this relies on the keys arriving
 		// in alphabetical order with no spaces.

@@ -90,4 +90,18 @@ public class OnlineTests : GameTest {
         Do("click jugar", "click online", "swipe up", "click upvoteOnline");
         Assert.Equal("{\"downvote\":0,\"played\":2,\"upvote\":2}", Get("/information/100.json"));
     }
+
+    [Fact]
+    public void CountersThatAreNotThereStartFromZeroAndAFailedUpdateLetsTheNextOneRun() {
+        Put("/levels/100.json", $"\"100/1/{automated}\"");
+        Put("/levels/200.json", $"\"200/1/{automated}\"");
+        Launch();
+        Do("click jugar", "click online", "swipe up", "click upvoteOnline");
+        Assert.Equal("1", Win.thumbsUp.GetComponentInChildren<TextMesh>().text);
+        Assert.Equal("{\"played\":1,\"upvote\":1}", Get("/information/200.json"));
+        db.Kill();
+        db.WaitForExit();
+        Do("click Next Test", "swipe up", "click upvoteOnline", "click upvoteOnline");
+        Assert.Null(Message);
+    }
 }
