@@ -350,9 +350,9 @@ public class PlayerController : MonoBehaviour
         {
             targetRotation *= Quaternion.Euler(0, 360, 0);
         }
-        // Exact equality needs Lerp to converge fully. Quaternion equality in Unity is tolerant,
-        // which lets the loop end.
-        while (transform.rotation != targetRotation)
+        // Lerp takes the short way whatever the sign, so the shifted (negated) target is reached
+        // as its positive twin; Angle ignores the sign, and its tolerance lets the loop end.
+        while (Quaternion.Angle(transform.rotation, targetRotation) > 0)
         {
             transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, .2f);
             yield return null;

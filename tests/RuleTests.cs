@@ -26,6 +26,18 @@ public class RuleTests : GameTest {
         Assert.Equal(expected, string.Join("|", swipes.Split(' ').Select(s => { Do("swipe " + s); return Robots(); })));
     }
 
+    /// A robot turns to face its move a fifth of the way a frame, whichever way it turned before.
+    [Fact]
+    public void ARobotTurnsAFifthOfTheWayAFrame() {
+        TestBoard("3,5,12 3,0,0 0,1,0");
+        Transform robot = Engine.Find<PlayerController>().transform;
+        Do("swipe down");
+        Engine.Drag(new Vector2(400, 600), new Vector2(200, 600), 5);
+        float before = Quaternion.Angle(robot.rotation, Quaternion.Euler(270, 90, 0));
+        Engine.RunFrame();
+        Assert.Equal(0.8f, Quaternion.Angle(robot.rotation, Quaternion.Euler(270, 90, 0)) / before, 1);
+    }
+
     /// A state only rises, and locked levels open in order until three stand open.
     [Theory]
     [InlineData("1,1,1,0,0,0,0,0,0,0", 0, 3, "3,1,1,1,0,0,0,0,0,0")]

@@ -125,6 +125,11 @@ namespace UnityEngine {
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
+        public static float Angle(Quaternion a, Quaternion b) {
+            float dot = Math.Min(Math.Abs(Dot(a, b)), 1);
+            return dot > 0.999999f ? 0 : (float)(Math.Acos(dot) * 360 / Math.PI);
+        }
+
         public static Quaternion Inverse(Quaternion q) {
             float n = Dot(q, q);
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
@@ -142,7 +147,9 @@ namespace UnityEngine {
             return v + q.w * t + Vector3.Cross(axis, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(Dot(a, b)) > 0.999999f;
+        // As in Unity: equal when the dot product is close to 1, so q and -q (the same rotation)
+        // are not equal; Angle ignores the sign.
+        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
         public override bool Equals(object other) => other is Quaternion q && this == q;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
