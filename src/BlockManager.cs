@@ -18,6 +18,11 @@ public class BlockManager : MonoBehaviour {
     private LevelCreatorClass lcc;
 
     public bool getSolid(Vector3 direction, GameObject player) {
+        // A robot standing still on this tile blocks any other robot, whatever the tile type.
+        if (playerOnTop != null) {
+            if (!playerOnTop.GetComponent<PlayerController>().swipe && playerOnTop != player)
+                return true;
+        }
         // Types 22 and 23 are directional: 22 blocks only movement along x, 23 only movement with
         // no x part.
         if (initialNumber == 22) {
@@ -25,11 +30,6 @@ public class BlockManager : MonoBehaviour {
         }
         if (initialNumber == 23) {
             return Mathf.Abs(direction.x) == 0;
-        }
-        // A robot standing still on this tile blocks any other robot, whatever the tile type.
-        if (playerOnTop != null) {
-            if (!playerOnTop.GetComponent<PlayerController>().swipe && playerOnTop != player)
-                return true;
         }
         // A teleporter is solid only while some other robot is on a teleporter; otherwise it is
         // never solid, ignoring IsSolid.

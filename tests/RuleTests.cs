@@ -18,6 +18,7 @@ public class RuleTests : GameTest {
     [InlineData("3,0,12 3,4,23 3,9,0", "up", "R3,3 m1")]                      // barrier 23 blocks moves along z
     [InlineData("3,0,12 4,0,0 3,4,22 3,9,0 0,4,12 2,9,0", "right up", "R2,4 R3,0 m1|R2,8 R3,8 m2")] // 22 blocks x only
     [InlineData("3,0,12 3,5,17 3,9,0", "up", "R3,4 X3,8 m1")]                 // a box is pushed on
+    [InlineData("3,1,12 3,0,0 3,2,17 3,4,22 3,5,15 3,6,0", "up down", "B3,5 R3,1 X3,4 m1|B3,5 R3,1 X3,2 m2")] // and on from a barrier
     [InlineData("1,0,12 5,0,15 6,0,0", "right", "B5,0 R4,0 m1")]              // a blue robot stops the real one
     [InlineData("3,0,12", "up", "R3,0 m0")]                                   // leaving the board restarts
     [InlineData("3,0,12 3,1,0 5,0,15", "up", "R3,0 m1")]                      // a blue robot that leaves is gone
