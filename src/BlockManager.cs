@@ -303,8 +303,9 @@ public class BlockManager : MonoBehaviour {
             StopAllCoroutines();
             BOP.transform.position = new Vector3(transform.position.x, -1.5f, transform.position.z);
             StartCoroutine(UpdateHeight(0.08f));
-        } else if (BOP != null) {
-            // Animates only when the piece is not already at its target height.
+        } else if (BOP != null && number != 3) {
+            // Animates only when the piece is not already at its target height; case 3 has
+            // started its own animation.
             if (targetHeight != BOP.transform.position.y) {
                 StartCoroutine(UpdateHeight(0.1f));
             }

@@ -93,10 +93,10 @@ public class LevelCreatorClass : MonoBehaviour {
     }
 
     public void OpenLevelNumber(int number) {
+        OnlineLevelsManager.isPlayingOnline = false;
         LevelContainer.SetLevelNumber(number);
         PassLevel(LevelContainer.GetLevel());
         LoadNewLevel();
-        OnlineLevelsManager.isPlayingOnline = false;
     }
 
     /// <summary>

@@ -193,7 +193,7 @@ public class LevelSelector : MonoBehaviour {
         }
         for (int i = 0; i < buttons.Count; i++)
         {
-            buttons[i].GetComponent<LevelCube>().updateButton(( i < levelstates.Length ? levelstates[i] : 3 ));
+            buttons[i].GetComponent<LevelCube>().updateButton(( i < levelstates.Length ? levelstates[i] : 2 ));
         }
 
         levelsc.SaveTestLevel();
@@ -248,7 +248,9 @@ public class LevelSelector : MonoBehaviour {
                 yield return null;
             }
         }
-        cam.transform.position += Vector3.forward * (targetPositionZ - cam.transform.position.z);
+        // A target changed the other way mid-move ends this loop far from it; the newer move lands.
+        if (Mathf.Abs(targetPositionZ - cam.transform.position.z) <= .25f)
+            cam.transform.position += Vector3.forward * (targetPositionZ - cam.transform.position.z);
     }
     void Update()
     {

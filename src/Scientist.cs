@@ -71,8 +71,8 @@ public class Scientist : MonoBehaviour
 	IEnumerator blink() {
 		while (true) {
 			yield return new WaitForSeconds(Random.Range(1.5f, 3f));
-			// Squashes the eyes over ten frames, then opens them over eleven; float steps of 0.1
-			// may end just under 1.
+			// Squashes the eyes over ten frames, then opens them over ten; float steps of 0.1 end
+			// just under 1, so the eyes are then set fully open.
 			for (float i = 1f; i > 0; i -= 0.1f) {
 				eyes.localScale = new Vector3 (1f, 1f, i);
 				yield return null;
@@ -81,6 +81,7 @@ public class Scientist : MonoBehaviour
 				eyes.localScale = new Vector3 (1f, 1f, i);
 				yield return null;
 			}
+			eyes.localScale = new Vector3 (1f, 1f, 1f);
 		}
 	}
 

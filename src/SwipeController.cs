@@ -66,7 +66,7 @@ public class SwipeController : MonoBehaviour {
                 secondPressPos = t.position;
                 swiping = true;
             }
-            else if (t.phase == TouchPhase.Ended)
+            else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
             {
                 if (swiping)
                 {
