@@ -125,9 +125,12 @@ namespace UnityEngine {
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
+        // The one tolerance of == and Angle.
+        static bool Close(float dot) => dot > 0.999999f;
+
         public static float Angle(Quaternion a, Quaternion b) {
             float dot = Math.Min(Math.Abs(Dot(a, b)), 1);
-            return dot > 0.999999f ? 0 : (float)(Math.Acos(dot) * 360 / Math.PI);
+            return Close(dot) ? 0 : (float)(Math.Acos(dot) * 360 / Math.PI);
         }
 
         public static Quaternion Inverse(Quaternion q) {
@@ -149,7 +152,7 @@ namespace UnityEngine {
 
         // As in Unity: equal when the dot product is close to 1, so q and -q (the same rotation)
         // are not equal; Angle ignores the sign.
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+        public static bool operator ==(Quaternion a, Quaternion b) => Close(Dot(a, b));
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
         public override bool Equals(object other) => other is Quaternion q && this == q;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
