@@ -64,42 +64,42 @@ public class BlockManager : MonoBehaviour {
         // Several tile numbers share a prefab: 2 and 6 use index 7, 4 and 5 use 4, 10 and 11 use
         // 10, and 25 to 28 all use 25 with rotations of 0, 90, 180 and -90 degrees.
         if (init == 2 || init == 6) { 
-            BOP = Instantiate(BlocksPrefabs[7], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[7], transform.position, transform.rotation);
         } else if (init == 3) {
-            BOP = Instantiate(BlocksPrefabs[3], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[3], transform.position, transform.rotation);
         } else if (init == 4 || init == 5) {
-            BOP = Instantiate(BlocksPrefabs[4], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[4], transform.position, transform.rotation);
         } else if (init == 0) {
-            BOP = Instantiate(BlocksPrefabs[0], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[0], transform.position, transform.rotation);
         } else if (init == 8) {
-            BOP = Instantiate(BlocksPrefabs[8], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[8], transform.position, transform.rotation);
         } else if (init == 10 || init == 11) {
-            BOP = Instantiate(BlocksPrefabs[10], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[10], transform.position, transform.rotation);
         } else if (init == 9) {
-            BOP = Instantiate(BlocksPrefabs[9], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[9], transform.position, transform.rotation);
         } else if (init == 18) {
-            BOP = Instantiate(BlocksPrefabs[18], transform.position, transform.rotation) as GameObject;
-            GameObject g = Instantiate(BlocksPrefabs[14], transform.position + Vector3.up * 0.5f, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[18], transform.position, transform.rotation);
+            GameObject g = Instantiate(BlocksPrefabs[14], transform.position + Vector3.up * 0.5f, transform.rotation);
             g.transform.SetParent(transform);
         } else if (init == 19) {
-            BOP = Instantiate(BlocksPrefabs[19], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[19], transform.position, transform.rotation);
         } else if (init == 22) {
-            BOP = Instantiate(BlocksPrefabs[22], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[22], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, 0));
         } else if (init == 23) {
-            BOP = Instantiate(BlocksPrefabs[23], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[23], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, 90));
         } else if (init == 25) {
-            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, 0));
         } else if (init == 26) {
-            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, 90));
         } else if (init == 27) {
-            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, 180));
         } else if (init == 28) {
-            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation) as GameObject;
+            BOP = Instantiate(BlocksPrefabs[25], transform.position, transform.rotation);
             BOP.transform.Rotate(new Vector3(0, 0, -90));
         }
 
@@ -113,7 +113,7 @@ public class BlockManager : MonoBehaviour {
         // Robot tiles spawn their robot here and register it with lcc; types 12 and 15 also get a
         // base piece, 17 does not.
         if (initialNumber == 12 || initialNumber == 15 || initialNumber == 17) {
-            playerOnTop = Instantiate(BlocksPrefabs[initialNumber], transform.position, transform.rotation) as GameObject;
+            playerOnTop = Instantiate(BlocksPrefabs[initialNumber], transform.position, transform.rotation);
             lcc.AddToPlayers(playerOnTop);
             playerOnTop.GetComponent<PlayerController>().LevelCreatorClass = lcc;
             playerOnTop.GetComponent<PlayerController>().sparksPrefab = BlocksPrefabs[24];
@@ -121,7 +121,7 @@ public class BlockManager : MonoBehaviour {
             playerOnTop.name = "Robot" + transform.position.x + ", " + transform.position.z;
 
             if (initialNumber != 17) { 
-                BOP = Instantiate(BlocksPrefabs[16], transform.position, transform.rotation) as GameObject;
+                BOP = Instantiate(BlocksPrefabs[16], transform.position, transform.rotation);
                 BOP.transform.SetParent(transform);
             }
         }
@@ -164,7 +164,7 @@ public class BlockManager : MonoBehaviour {
     public void Restart() {
         // Respawns the robot for robot tiles; the old robot object is not touched here.
         if (initialNumber == 12 || initialNumber == 15 || initialNumber == 17) {
-            playerOnTop = Instantiate(BlocksPrefabs[initialNumber], transform.position, transform.rotation) as GameObject;
+            playerOnTop = Instantiate(BlocksPrefabs[initialNumber], transform.position, transform.rotation);
             lcc.AddToPlayers(playerOnTop);
             playerOnTop.GetComponent<PlayerController>().LevelCreatorClass = lcc;
             playerOnTop.GetComponent<PlayerController>().sparksPrefab = BlocksPrefabs[24];

@@ -33,7 +33,7 @@ public class LevelSelector : MonoBehaviour {
         allIndicators[0].SetParent(indicatorParent.transform);
         for (int i = 1; i < Mathf.Ceil(levelsc.levels.Count / 20f) + 1; i++)
         {
-            Transform pad = Instantiate(transform.GetChild(0), new Vector3(8 * i,0,.7f), Quaternion.Euler(Vector3.zero)) as Transform;
+            Transform pad = Instantiate(transform.GetChild(0), new Vector3(8 * i,0,.7f), Quaternion.Euler(Vector3.zero));
             pad.SetParent(transform, false);
             pad.name = "Pad "+i;
             allPads[i] = pad.gameObject;
@@ -76,7 +76,7 @@ public class LevelSelector : MonoBehaviour {
 									0.4f,
 									3.05f - ( (number / 4) % 5 ) * 1.6f
 								);
-        GameObject cube = Instantiate ( cubePrefab , cubePosition, Quaternion.Euler(new Vector3( 270, 0, 0 ))) as GameObject;
+        GameObject cube = Instantiate ( cubePrefab , cubePosition, Quaternion.Euler(new Vector3( 270, 0, 0 )));
         cube.transform.SetParent(transform, false);
         cube.transform.SetParent(allPads[ number / 20 + 1 ].transform, true);
         // Levels beyond the stored states show as completed (2).

@@ -22,9 +22,9 @@ public class SwipeController : MonoBehaviour {
 	public void SwipeMouse () {
 		if (Input.GetMouseButtonDown(0)) {
 			passSpeed = 0;
-			firstPressPos = (Vector2)Input.mousePosition;
+			firstPressPos = Input.mousePosition;
 			swiping = true;
-			secondPressPos = (Vector2)Input.mousePosition;
+			secondPressPos = Input.mousePosition;
 			currentSwipe = new Vector3(0,0,0);
 		} else if (Input.GetMouseButtonUp(0)) {
 			if (swiping) {
@@ -49,7 +49,7 @@ public class SwipeController : MonoBehaviour {
 				} else {
 					passSpeed = passSpeed*0.7f + (secondPressPos.x - Input.mousePosition.x)*0.3f;
 				}
-				secondPressPos = (Vector2)Input.mousePosition;
+				secondPressPos = Input.mousePosition;
 			}
 		}
     }
