@@ -81,11 +81,8 @@ public class OnlineLevelsManager : MonoBehaviour {
 		// number.
 		string[] separator = received.Split (new[] { '"' });
 
-		int c = 0;
-
 		for(int i = 3; i< separator.Length; i+=4){
 			if(separator[i].Split(new[] { '/' }).Length == 3){ //make sure we have a well constructed string, it should have three fields: a timestamp, a vote and the level
-				c++;
 				// The third '/' field holds the level as comma-separated integers; at least 70 are
 				// required, or int.Parse or the index throws and the rest of the download is lost.
 				string[] wh = separator[i].Split(new[] { '/' })[2].Split(new[] { ',' });//this is an array of all the number pieces of a level

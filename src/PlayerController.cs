@@ -309,8 +309,7 @@ public class PlayerController : MonoBehaviour
                 {
                     return false;
                 }
-                bool out1 = GetBMAtPos(targetPosition).playerOnTop.GetComponent<PlayerController>().emptyAhead(direction, pc);
-                return out1;
+                return GetBMAtPos(targetPosition).playerOnTop.GetComponent<PlayerController>().emptyAhead(direction, pc);
             }
         }
         return false;
@@ -330,7 +329,7 @@ public class PlayerController : MonoBehaviour
             }
         }
         else {
-            for (int i = 0; i < times*1; i++)
+            for (int i = 0; i < times; i++)
             {
                 transform.position += (direction * .1f) * movementVel;
                 yield return null;
