@@ -175,20 +175,20 @@ public class LevelSelector : MonoBehaviour {
         }
         // Unlocks locked levels in order until three levels are in the open state, counting ones
         // that were already open.
-        int qa = 0;
+        int openLevels = 0;
         if (newState > levelstates[levelnumber])
         {
             levelstates[levelnumber] = newState;
         }
         for (int i = 0; i < levelstates.Length; i++)
         {
-            if (levelstates[i] == 0 && qa < 3)
+            if (levelstates[i] == 0 && openLevels < 3)
             {
                 levelstates[i] = 1;
             }
             if (levelstates[i] == 1)
             {
-                qa++;
+                openLevels++;
             }
         }
         for (int i = 0; i < buttons.Count; i++)

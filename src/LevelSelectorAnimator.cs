@@ -10,10 +10,10 @@ public class LevelSelectorAnimator : MonoBehaviour
     {
         // Gear angle comes from the pad's X position, so gears turn as the pad scrolls; the first
         // two turn the other way.
-        float speed = transform.position.x;
+        float padX = transform.position.x;
         for ( int i = 0; i < gears.Length; i++ )
         {
-            gears[i].transform.rotation = Quaternion.Euler( new Vector3(-90,speed * (i < 2 ? -110 : 110), 0));
+            gears[i].transform.rotation = Quaternion.Euler( new Vector3(-90,padX * (i < 2 ? -110 : 110), 0));
         }
     }
 

@@ -79,19 +79,19 @@ public class OnlineLevelsManager : MonoBehaviour {
 		// Splitting on '"' puts each key at an odd index; from index 3, every fourth piece is a
 		// record's value and the piece two before it is its key, which is parsed as the level
 		// number.
-		string[] separator = received.Split (new[] { '"' });
+		string[] pieces = received.Split (new[] { '"' });
 
-		for(int i = 3; i< separator.Length; i+=4){
-			if(separator[i].Split(new[] { '/' }).Length == 3){ //make sure we have a well constructed string, it should have three fields: a timestamp, a vote and the level
+		for(int i = 3; i< pieces.Length; i+=4){
+			if(pieces[i].Split(new[] { '/' }).Length == 3){ //make sure we have a well constructed string, it should have three fields: a timestamp, a vote and the level
 				// The third '/' field holds the level as comma-separated integers; at least 70 are
 				// required, or int.Parse or the index throws and the rest of the download is lost.
-				string[] wh = separator[i].Split(new[] { '/' })[2].Split(new[] { ',' });//this is an array of all the number pieces of a level
+				string[] tiles = pieces[i].Split(new[] { '/' })[2].Split(new[] { ',' });//this is an array of all the number pieces of a level
 
-				int[] ar = new int[70];
+				int[] levelArray = new int[70];
 				for(int k = 0; k<70; k++){
-					ar[k] = int.Parse(wh[k]);
+					levelArray[k] = int.Parse(tiles[k]);
 				}
-				temporaryLevels.Add(new Level(ar, int.Parse(separator[i].Split(new[] { '/' })[1]), int.Parse(separator[i-2]), true));
+				temporaryLevels.Add(new Level(levelArray, int.Parse(pieces[i].Split(new[] { '/' })[1]), int.Parse(pieces[i-2]), true));
 			}
 		}
 		print ("downloaded " + temporaryLevels.Count + " levels from DB");
@@ -139,11 +139,11 @@ public class OnlineLevelsManager : MonoBehaviour {
 
 		updatingNumber++;
 
-		string jSon = string.Empty + updatingNumber;
+		string json = string.Empty + updatingNumber;
 		
 		var encoding = new System.Text.UTF8Encoding();
 		
-		WWW request = new WWW(url, encoding.GetBytes(jSon), postHeader);
+		WWW request = new WWW(url, encoding.GetBytes(json), postHeader);
 		
 		yield return request;
 		
@@ -235,23 +235,23 @@ public class OnlineLevelsManager : MonoBehaviour {
 		// in alphabetical order with no spaces.
 		received = received.Replace ("{\"downvote\":", string.Empty).Replace (",\"played\":", ",").Replace (",\"upvote\":", ",").Replace ("}", string.Empty);//format is as follows {downvote,played,upvote}
 
-		string[] separator = received.Split (new[] { ',' });
+		string[] counters = received.Split (new[] { ',' });
 
-		int down = int.Parse (separator [0]);
+		int down = int.Parse (counters [0]);
 
-		int up = int.Parse (separator [2]);
+		int up = int.Parse (counters [2]);
 
-		int played = int.Parse (separator [1]);
+		int played = int.Parse (counters [1]);
 
 		this.upText.text = string.Empty + up;
 		this.downText.text = string.Empty + down;
 
-		int itSVoted = onlineInfo.getVotedOnline (timeStamp);
+		int vote = onlineInfo.getVotedOnline (timeStamp);
 		
-		if (itSVoted == 1) {//for upvote
+		if (vote == 1) {//for upvote
 			this.thumbsUp.transform.localScale = this.thumbsScale * 1.2f;
 			this.thumbsDown.transform.localScale = this.thumbsScale * 0.9f;
-		} else if (itSVoted == 2) {//for downvote
+		} else if (vote == 2) {//for downvote
 			this.thumbsUp.transform.localScale = this.thumbsScale * 0.9f;
 			this.thumbsDown.transform.localScale = this.thumbsScale * 1.2f;
 			

@@ -171,12 +171,12 @@ public class PlayerController : MonoBehaviour
                 }
             }
             else {
-                BlockManager blockManager1 = GetBMAtPos(transform.position);
+                BlockManager currentBlock = GetBMAtPos(transform.position);
                 if (GetBMAtPos(transform.position).IsDangerous)
                 {
                     willDie = true;
                 }
-                else if(blockManager1.getSolid(Vector3.forward, gameObject) && blockManager1.getSolid(Vector3.left, gameObject))
+                else if(currentBlock.getSolid(Vector3.forward, gameObject) && currentBlock.getSolid(Vector3.left, gameObject))
                 {
                     inWallAscending();
                 }
