@@ -152,7 +152,7 @@ public class PlayerController : MonoBehaviour
                     
                 // The grid is 7 cells wide in x and 10 deep in z. Stepping outside it kills, and
                 // willDie keeps the sparks from playing twice.
-                if (0 > targetPosition.x || targetPosition.x >= 7f || 0 > targetPosition.z || targetPosition.z >= 10f)
+                if (0 > targetPosition.x || targetPosition.x >= LevelCreatorClass.xSize || 0 > targetPosition.z || targetPosition.z >= LevelCreatorClass.ySize)
                 {
                     if (!willDie)
                     {
