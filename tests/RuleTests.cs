@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The rules the jobs rest on: tiles, unlocking, results and the save file.
+/// The rules the features rest on: tiles, unlocking, results and the save file.
 public class RuleTests : GameTest {
     /// Boards of "x,y,tile" cells on floor; the robots after each swipe, with the move count.
     [Theory]

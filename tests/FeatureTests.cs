@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// One test for each job of the game, played through the scene.
-public class JobTests : GameTest {
+/// One test for each feature of the game, played through the scene.
+public class FeatureTests : GameTest {
     static float CameraZ => CameraRotation.instance.transform.position.z;
 
     static void RunUntil(Func<bool> condition, float seconds) {
