@@ -53,7 +53,7 @@ public class BlockManager : MonoBehaviour {
 
         BoxCollider collider = this.gameObject.AddComponent<BoxCollider>();
         collider.center = Vector3.zero;
-        collider.size = new Vector3(1, 1, 1);
+        collider.size = Vector3.one;
         gameObject.name = "Floor" + init.ToString("00") + ": (" + transform.position.x + "," + transform.position.z + ")";
 
         // The parent must hold a LevelCreatorClass; later calls into lcc assume this succeeded.
@@ -207,7 +207,7 @@ public class BlockManager : MonoBehaviour {
             // Este direction que envia el bloque es el que mueve al player
             return playerOnTop.GetComponent<PlayerController>().direction;
         } else {
-            return new Vector3(0, 0, 0);
+            return Vector3.zero;
         }
     }
 

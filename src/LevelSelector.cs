@@ -33,7 +33,7 @@ public class LevelSelector : MonoBehaviour {
         allIndicators[0].SetParent(indicatorParent.transform);
         for (int i = 1; i < Mathf.Ceil(levelsc.levels.Count / 20f) + 1; i++)
         {
-            Transform pad = Instantiate(transform.GetChild(0), new Vector3(8 * i,0,.7f), Quaternion.Euler(Vector3.zero));
+            Transform pad = Instantiate(transform.GetChild(0), new Vector3(8 * i,0,.7f), Quaternion.identity);
             pad.SetParent(transform, false);
             pad.name = "Pad "+i;
             allPads[i] = pad.gameObject;
