@@ -7,7 +7,7 @@ public class ButtonBehaviour : MonoBehaviour {
     public float scaleFactor = 0.9f;
 
     private Vector3 scale;
-    private Vector3 onPressed;
+    private Vector3 pressPosition;
 
     public ButtonManager bm;
 
@@ -19,7 +19,7 @@ public class ButtonBehaviour : MonoBehaviour {
         // The scale is read again on press so the animation and restore use the current base size.
         scale = this.transform.localScale;
         StartCoroutine(scaleTo(scaleFactor));
-        onPressed = this.transform.position;
+        pressPosition = this.transform.position;
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public class ButtonBehaviour : MonoBehaviour {
     void OnMouseUpAsButton() {      // ON CLICK BUTTON
         // A release more than 0.03 units from the press position counts as a drag, not a click, so
         // buttons that move while held do nothing.
-        if (Vector3.Distance(this.transform.position, onPressed) > 0.03f) {
+        if (Vector3.Distance(this.transform.position, pressPosition) > 0.03f) {
             return;
         }
         // Every recognised or unrecognised key plays the click sound first.

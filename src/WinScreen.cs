@@ -19,7 +19,7 @@ public class WinScreen : MonoBehaviour {
     }
 
     /// Won animation at the beggining of the level selector
-    public void showWinAnimation(string testNo, Level level, int res, bool isOnline) {
+    public void showWinAnimation(string testNo, Level level, int movements, bool isOnline) {
 		AdManager.ShowBanner ();
 		textNumber.text = testNo;
 		GetComponent<Animator> ().Play ("WinAnim");
@@ -28,7 +28,7 @@ public class WinScreen : MonoBehaviour {
         StartCoroutine( moveButtons(-.1f, BottomPaneButtons));
         StartCoroutine(moveButtons(.1f, TopPaneButtons));
         // A movesResult of 2 gets the first result mesh; any other value gets the second.
-        if (FindObjectOfType<LevelsContainer>().movesResult(level, res) == 2)
+        if (FindObjectOfType<LevelsContainer>().movesResult(level, movements) == 2)
         {
             result.GetComponent<MeshFilter>().mesh = prefsResults[0];
         } else
